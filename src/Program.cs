@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Diagnostics;
+
+namespace Tsc1
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            string content = "";
+
+            using (StreamReader sr = new StreamReader("./tsc.txt"))
+            {
+                content = sr.ReadToEnd();
+            }
+
+            var files = new List<string>();
+
+            string newLine = "";
+
+            // Splits the list on '\n' and drops every '\r', so CRLF and LF files give the same
+            // entries; blank lines become empty entries that neither branch below handles.
+            for (int i = 0; i < content.Length; i++)
+            {
+                if (content[i] == '\n' || i == content.Length - 1)
+                {
+                    if (i == content.Length - 1)
+                        if (content[i] != '\n' && content[i] != '\r')
+                            newLine += content[i];
+
+                    files.Add(newLine);
+                    newLine = "";
+                }
+                else if (content[i] != '\n' && content[i] != '\r')
+                    newLine += content[i];
+            }
+
+
+            var tsx = new StringBuilder();
+
+            var commands = new List<string>();
+
+            for (int i = 0; i < files.Count; i++)
+            {
+                var lastIndexOfPeriod = files[i].LastIndexOf('.');
+                var lastIndexOfSlash = files[i].LastIndexOf('/');
+                var kind = "";
+                var mode = "";
+
+                // An entry counts as a single file only when a '.' follows the last '/', e.g.
+                // "src/app.ts" gives mode "app" and kind "ts".
+                if (lastIndexOfPeriod != -1 && lastIndexOfPeriod > lastIndexOfSlash)
+                {
+                    kind = files[i].Substring(lastIndexOfPeriod + 1, files[i].Length - lastIndexOfPeriod - 1);
+                    mode = files[i].Substring(lastIndexOfSlash + 1, lastIndexOfPeriod - lastIndexOfSlash - 1);
+                    StreamReader tscReader = new StreamReader(files[i]);
+                    // Four newlines keep the end of one file apart from the start of the next in
+                    // the merged text.
+                    tsx.Append(tscReader.ReadToEnd() + "\n\n\n\n");
+                    tscReader.Close();
+                    commands.Add("tsc --outFile build/" + mode + ".js " + files[i]);
+                } else if(files[i].Length > 0 && files[i].Last() == '*')
+                {
+                    var uri = files[i].Substring(0, files[i].Length - 1);
+                    string[] filesIn = Directory.GetFiles(uri);
+                    string[] modes = new string[filesIn.Length];
+
+                    for(int j = 0; j < filesIn.Length; j++)
+                    {
+                        StreamReader tscReader = new StreamReader(filesIn[j]);
+                        tsx.Append(tscReader.ReadToEnd() + "\n\n\n\n");
+                        tscReader.Close();
+                        modes[j] = filesIn[j].Substring(filesIn[j].LastIndexOf('/') + 1, filesIn[j].Length - filesIn[j].LastIndexOf('/') - 1);
+                        modes[j] = modes[j].Substring(0, modes[j].LastIndexOf('.'));
+
+                        commands.Add("tsc --outFile build/" + modes[j] + ".js " + filesIn[j]);
+                    }
+                }
+
+            }
+
+            // Only files are deleted; subfolders of build stay, and the folder must already exist.
+            var di = new DirectoryInfo("./build");
+            foreach (FileInfo file in di.GetFiles())
+            {
+                file.Delete();
+            }
+
+            string content2 = tsx.ToString();
+
+            // Each pass removes at most one "export default", one "export" and one import line,
+            // repeating until no "export" or "import" text is left; an "import" that does not
+            // start a line still counts as found, so the loop only ends once every "import" is
+            // gone.
+            while (true)
+            {
+                var indexE = tsx.ToString().IndexOf("export default");
+
+                if (indexE >= 0)
+                                tsx.Remove(indexE, ("export default").Length);
+
+                indexE = tsx.ToString().IndexOf("export");
+
+                if (indexE >= 0)
+                    tsx.Remove(indexE, ("export").Length);
+
+
+                var indexI = tsx.ToString().IndexOf("import");
+                // A later "import" is removed only when it begins a line, up to but not including
+                // its newline.
+                if (indexI > 0)
+                {
+                    if (tsx[indexI - 1] == '\n')
+                    {
+                        int endIndex = tsx.ToString().IndexOf('\n', indexI);
+                        tsx.Remove(indexI, endIndex - indexI);
+                    }
+                }
+                else if(indexI == 0)
+                {
+                    int endIndex = tsx.ToString().IndexOf('\n', indexI);
+                    tsx.Remove(indexI, endIndex - indexI);
+                }
+
+                if (indexI == -1 && indexE == -1) break;
+            }
+
+            content2 = tsx.ToString();
+
+            using (StreamWriter sw = new StreamWriter("./build/all.ts"))
+            {
+                sw.Write(tsx);
+                sw.Close();
+            }
+
+
+            // The merged file is compiled by sending the tsc command to a redirected cmd.exe, so
+            // tsc must be reachable on PATH.
+            Process process = new Process();
+            process.StartInfo.FileName = "cmd.exe";
+            process.StartInfo.RedirectStandardInput = true;
+            process.StartInfo.RedirectStandardOutput = true;
+            process.StartInfo.UseShellExecute = false;
+            process.Start();
+
+            process.StandardInput.WriteLine("tsc --outFile build/all.js build/all.ts");
+            process.StandardInput.WriteLine("exit");
+            process.WaitForExit();
+
+            // Runs after WaitForExit so the compiler has finished reading the merged source.
+            File.Delete("build/all.ts");
+        }
+    }
+}
