@@ -93,9 +93,8 @@ namespace Tsc1
             string content2 = tsx.ToString();
 
             // Each pass removes at most one "export default", one "export" and one import line,
-            // repeating until no "export" or "import" text is left; an "import" that does not
-            // start a line still counts as found, so the loop only ends once every "import" is
-            // gone.
+            // repeating until no "export" and no "import" at a line's start is left; any other
+            // "import" text stays.
             while (true)
             {
                 var indexE = tsx.ToString().IndexOf("export default");
@@ -110,6 +109,7 @@ namespace Tsc1
 
 
                 var indexI = tsx.ToString().IndexOf("import");
+                while (indexI > 0 && tsx[indexI - 1] != '\n') indexI = tsx.ToString().IndexOf("import", indexI + 1);
                 // A later "import" is removed only when it begins a line, up to but not including
                 // its newline.
                 if (indexI > 0)

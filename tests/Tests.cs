@@ -18,7 +18,7 @@ namespace Tsc1.Tests
             File.WriteAllText(Path.Combine(dir, "tsc.txt"), "lib/*\r\n\r\nmain.ts\r\n");
             File.WriteAllText(Path.Combine(dir, "lib", "math.ts"), "export function add(a: number, b: number): number { return a + b; }\n");
             File.WriteAllText(Path.Combine(dir, "lib", "greet.ts"), "export default function greet(name: string): string { return \"Hi \" + name; }\n");
-            File.WriteAllText(Path.Combine(dir, "main.ts"), "import greet from \"./lib/greet\";\nimport { add } from \"./lib/math\";\nconsole.log(greet(\"x\") + \" \" + add(2, 3));\n");
+            File.WriteAllText(Path.Combine(dir, "main.ts"), "// This is important.\nimport greet from \"./lib/greet\";\nimport { add } from \"./lib/math\";\nconsole.log(greet(\"x\") + \" \" + add(2, 3));\n");
 
             var previous = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(dir);
