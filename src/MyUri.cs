@@ -72,6 +72,7 @@ namespace Tsc1
         public override bool Equals(object obj)
         {
             var other = obj as MyUri;
+            if (other == null) return false;
             var mine = this.Segments;
             var his = other.Segments;
             if (mine != null && his != null)
@@ -88,7 +89,7 @@ namespace Tsc1
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return string.Join("/", this.Segments).GetHashCode();
         }
 
     }

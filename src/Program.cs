@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Diagnostics;
 
 namespace Tsc1
@@ -75,7 +76,7 @@ namespace Tsc1
                         tsx.Append(tscReader.ReadToEnd() + "\n\n\n\n");
                         tscReader.Close();
                         modes[j] = filesIn[j].Substring(filesIn[j].LastIndexOf('/') + 1, filesIn[j].Length - filesIn[j].LastIndexOf('/') - 1);
-                        modes[j] = modes[j].Substring(0, modes[j].LastIndexOf('.'));
+                        if (modes[j].LastIndexOf('.') != -1) modes[j] = modes[j].Substring(0, modes[j].LastIndexOf('.'));
 
                         commands.Add("tsc --outFile build/" + modes[j] + ".js " + filesIn[j]);
                     }
@@ -93,8 +94,8 @@ namespace Tsc1
             string content2 = tsx.ToString();
 
             // Each pass removes at most one "export default", one "export" and one import line,
-            // repeating until no "export" and no "import" at a line's start is left; any other
-            // "import" text stays.
+            // repeating until no "export" word and no "import" word at a line's start is left; longer
+            // names such as "exported" or "imported" stay.
             while (true)
             {
                 var indexE = tsx.ToString().IndexOf("export default");
@@ -102,14 +103,15 @@ namespace Tsc1
                 if (indexE >= 0)
                                 tsx.Remove(indexE, ("export default").Length);
 
-                indexE = tsx.ToString().IndexOf("export");
+                var exportMatch = Regex.Match(tsx.ToString(), @"(?<![\w$])export(?![\w$])");
+                indexE = exportMatch.Success ? exportMatch.Index : -1;
 
                 if (indexE >= 0)
                     tsx.Remove(indexE, ("export").Length);
 
 
-                var indexI = tsx.ToString().IndexOf("import");
-                while (indexI > 0 && tsx[indexI - 1] != '\n') indexI = tsx.ToString().IndexOf("import", indexI + 1);
+                var importMatch = Regex.Match(tsx.ToString(), @"(?m)^import(?![\w$])");
+                var indexI = importMatch.Success ? importMatch.Index : -1;
                 // A later "import" is removed only when it begins a line, up to but not including
                 // its newline.
                 if (indexI > 0)
@@ -149,6 +151,8 @@ namespace Tsc1
 
             process.StandardInput.WriteLine("tsc --outFile build/all.js build/all.ts");
             process.StandardInput.WriteLine("exit");
+            // Reading the output to its end keeps the compiler from blocking on a full pipe.
+            process.StandardOutput.ReadToEnd();
             process.WaitForExit();
 
             // Runs after WaitForExit so the compiler has finished reading the merged source.
