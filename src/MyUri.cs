@@ -28,22 +28,20 @@ namespace Tsc1
             if(raw[0] != '/') throw new Exception("Missing root slash");
 
             var segments = new List<string>();
-            string crnt = "";
+            string current = "";
 
             for (int i = 0; i < raw.Length; i++)
             {
                 if (i > 0) if (raw[i - 1] == '/' && raw[i] == '/') throw new Exception("Slash sequence");
                 if (raw[i] == ' ') throw new Exception("Space character");
 
-                if(raw[i] != '/') crnt += raw[i];
+                if(raw[i] != '/') current += raw[i];
                 // The last character closes the final segment, so a path without a trailing slash
                 // still yields its last segment.
                 if(raw[i] == '/' || i == raw.Length - 1)
                 {
-                    if (crnt != "") segments.Add(crnt);
-                    crnt = "";
-                } else
-                {
+                    if (current != "") segments.Add(current);
+                    current = "";
                 }
             }
 
