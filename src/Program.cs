@@ -49,14 +49,12 @@ namespace Tsc1
             {
                 var lastIndexOfPeriod = files[i].LastIndexOf('.');
                 var lastIndexOfSlash = files[i].LastIndexOf('/');
-                var kind = "";
                 var mode = "";
 
                 // An entry counts as a single file only when a '.' follows the last '/', e.g.
-                // "src/app.ts" gives mode "app" and kind "ts".
+                // "src/app.ts" gives mode "app".
                 if (lastIndexOfPeriod != -1 && lastIndexOfPeriod > lastIndexOfSlash)
                 {
-                    kind = files[i].Substring(lastIndexOfPeriod + 1, files[i].Length - lastIndexOfPeriod - 1);
                     mode = files[i].Substring(lastIndexOfSlash + 1, lastIndexOfPeriod - lastIndexOfSlash - 1);
                     StreamReader tscReader = new StreamReader(files[i]);
                     // Four newlines keep the end of one file apart from the start of the next in
@@ -90,8 +88,6 @@ namespace Tsc1
             {
                 file.Delete();
             }
-
-            string content2 = tsx.ToString();
 
             // Each pass removes at most one "export default", one "export" and one import line,
             // repeating until no "export" word and no "import" word at a line's start is left; longer
@@ -130,8 +126,6 @@ namespace Tsc1
 
                 if (indexI == -1 && indexE == -1) break;
             }
-
-            content2 = tsx.ToString();
 
             using (StreamWriter sw = new StreamWriter("./build/all.ts"))
             {
