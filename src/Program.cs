@@ -21,7 +21,7 @@ namespace Tsc1
 
             var files = new List<string>();
 
-            string newLine = "";
+            string line = "";
 
             // Splits the list on '\n' and drops every '\r', so CRLF and LF files give the same
             // entries; blank lines become empty entries that neither branch below handles.
@@ -31,13 +31,13 @@ namespace Tsc1
                 {
                     if (i == content.Length - 1)
                         if (content[i] != '\n' && content[i] != '\r')
-                            newLine += content[i];
+                            line += content[i];
 
-                    files.Add(newLine);
-                    newLine = "";
+                    files.Add(line);
+                    line = "";
                 }
                 else if (content[i] != '\n' && content[i] != '\r')
-                    newLine += content[i];
+                    line += content[i];
             }
 
 
@@ -49,34 +49,34 @@ namespace Tsc1
             {
                 var lastIndexOfPeriod = files[i].LastIndexOf('.');
                 var lastIndexOfSlash = files[i].LastIndexOf('/');
-                var mode = "";
+                var name = "";
 
                 // An entry counts as a single file only when a '.' follows the last '/', e.g.
-                // "src/app.ts" gives mode "app".
+                // "src/app.ts" gives name "app".
                 if (lastIndexOfPeriod != -1 && lastIndexOfPeriod > lastIndexOfSlash)
                 {
-                    mode = files[i].Substring(lastIndexOfSlash + 1, lastIndexOfPeriod - lastIndexOfSlash - 1);
+                    name = files[i].Substring(lastIndexOfSlash + 1, lastIndexOfPeriod - lastIndexOfSlash - 1);
                     StreamReader tscReader = new StreamReader(files[i]);
                     // Four newlines keep the end of one file apart from the start of the next in
                     // the merged text.
                     tsx.Append(tscReader.ReadToEnd() + "\n\n\n\n");
                     tscReader.Close();
-                    commands.Add("tsc --outFile build/" + mode + ".js " + files[i]);
+                    commands.Add("tsc --outFile build/" + name + ".js " + files[i]);
                 } else if(files[i].Length > 0 && files[i].Last() == '*')
                 {
-                    var uri = files[i].Substring(0, files[i].Length - 1);
-                    string[] filesIn = Directory.GetFiles(uri);
-                    string[] modes = new string[filesIn.Length];
+                    var folder = files[i].Substring(0, files[i].Length - 1);
+                    string[] filesIn = Directory.GetFiles(folder);
+                    string[] names = new string[filesIn.Length];
 
                     for(int j = 0; j < filesIn.Length; j++)
                     {
                         StreamReader tscReader = new StreamReader(filesIn[j]);
                         tsx.Append(tscReader.ReadToEnd() + "\n\n\n\n");
                         tscReader.Close();
-                        modes[j] = filesIn[j].Substring(filesIn[j].LastIndexOf('/') + 1, filesIn[j].Length - filesIn[j].LastIndexOf('/') - 1);
-                        if (modes[j].LastIndexOf('.') != -1) modes[j] = modes[j].Substring(0, modes[j].LastIndexOf('.'));
+                        names[j] = filesIn[j].Substring(filesIn[j].LastIndexOf('/') + 1, filesIn[j].Length - filesIn[j].LastIndexOf('/') - 1);
+                        if (names[j].LastIndexOf('.') != -1) names[j] = names[j].Substring(0, names[j].LastIndexOf('.'));
 
-                        commands.Add("tsc --outFile build/" + modes[j] + ".js " + filesIn[j]);
+                        commands.Add("tsc --outFile build/" + names[j] + ".js " + filesIn[j]);
                     }
                 }
 
